@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 
 namespace Calrevel.PelvoLor.FileTransfer
@@ -117,9 +118,9 @@ namespace Calrevel.PelvoLor.FileTransfer
 
         private void UploadChunks()
         {
-            // Relies on GetFiles returning the padded names in order, because the array index is
-            // sent as the chunk number.
-            var files = _sessionWorkingFolder.GetFiles();
+            // The files are taken in name order, which the padded names make chunk order, because
+            // the array index is sent as the chunk number.
+            var files = _sessionWorkingFolder.GetFiles().OrderBy(f => f.Name, StringComparer.Ordinal).ToArray();
             var chunkNumberToUpload = 0;
             while (chunkNumberToUpload < files.Length)
             {
