@@ -70,6 +70,7 @@ namespace Calrevel.PelvoLor.Tests
             Assert.Equal(100, progress.Last());
             Assert.Equal(content, File.ReadAllBytes(downloaded.FullName));
             Assert.Equal(content.Length, downloaded.Length);
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(_folder, "working")));
         }
 
         [Fact]

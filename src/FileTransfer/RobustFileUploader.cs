@@ -63,7 +63,7 @@ namespace Calrevel.PelvoLor.FileTransfer
             }
             finally
             {
-                if (_sessionWorkingFolder.Exists)
+                if (Directory.Exists(_sessionWorkingFolder.FullName))
                     _sessionWorkingFolder.Delete(true);
             }
         }
@@ -166,7 +166,7 @@ namespace Calrevel.PelvoLor.FileTransfer
 
         private void SendChunk(FileInfo chunkFile, int chunkNumber, int totalChunks, long totalFileSize)
         {
-            var webClient = new System.Net.WebClient();
+            using var webClient = new System.Net.WebClient();
             var chunkMetaData = new RobustFileUploaderChunkMetaData(_virtualFileName, chunkNumber, totalChunks, totalFileSize);
 
             const string paramName = "chunkMetaData";
