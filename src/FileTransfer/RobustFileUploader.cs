@@ -81,7 +81,6 @@ namespace Calrevel.PelvoLor.FileTransfer
             using (var fileStream = _sourceFile.OpenRead())
                 while (true)
                 {
-                    int bytesStored = 0;
                     int bytesRead = 0;
                     // Read can return fewer bytes than asked, so keep reading until the buffer is
                     // full or the end of the file.
@@ -91,7 +90,6 @@ namespace Calrevel.PelvoLor.FileTransfer
                         if (read == 0)
                             break;
 
-                        bytesStored += read;
                         bytesRead += read;
                     }
 
@@ -104,7 +102,7 @@ namespace Calrevel.PelvoLor.FileTransfer
                     var chunkFile = new FileInfo(Path.Combine(_sessionWorkingFolder.FullName, chunkNumber.ToString(CultureInfo.InvariantCulture).PadLeft(10, '0') + ".part"));
                     using (var chunkStream = chunkFile.OpenWrite())
                     {
-                        chunkStream.Write(localBuffer, 0, bytesStored);
+                        chunkStream.Write(localBuffer, 0, bytesRead);
                         chunkStream.Close();
                     }
 

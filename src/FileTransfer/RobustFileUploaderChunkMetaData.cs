@@ -55,8 +55,7 @@ namespace Calrevel.PelvoLor.FileTransfer
 
             };
 
-            const string methodJoiner = joiner;
-            return string.Join(methodJoiner, requestParameters);
+            return string.Join(joiner, requestParameters);
         }
 
         /// <summary>
