@@ -16,7 +16,7 @@ namespace Calrevel.PelvoLor.FileTransfer
         private readonly FileInfo _sourceFile;
         private readonly int _chunkSizeInBytes;
         private readonly Uri _destinationUrl;
-        private readonly long _fileLenghInBytes;
+        private readonly long _fileLengthInBytes;
         private readonly int _giveUpTimeInSeconds;
         private readonly string _virtualFileName;
         private DateTime _uploadStartTime;
@@ -40,7 +40,7 @@ namespace Calrevel.PelvoLor.FileTransfer
             // The length is taken here, so a file that grows or shrinks before Upload sends a
             // stale total size.
             if (_sourceFile.Exists)
-                _fileLenghInBytes = _sourceFile.Length;
+                _fileLengthInBytes = _sourceFile.Length;
         }
 
         public delegate void RobustFileUploadStatusEventEventHandler(RobustFileUploaderStatusEventArgs uploadFileStatus);
@@ -126,7 +126,7 @@ namespace Calrevel.PelvoLor.FileTransfer
 
                 try
                 {
-                    SendChunk(chunkFile, chunkNumberToUpload + 1, files.Length, _fileLenghInBytes);
+                    SendChunk(chunkFile, chunkNumberToUpload + 1, files.Length, _fileLengthInBytes);
                     //Success - Move onto the next chunk!!
                     chunkNumberToUpload++;
                 }
@@ -169,7 +169,7 @@ namespace Calrevel.PelvoLor.FileTransfer
 
             const string paramName = "chunkMetaData";
             var paramValue = chunkMetaData.ToEncodedUrlParameter();
-            var fullUrl = $"{paramName}={paramValue}";
+            var metaDataParameter = $"{paramName}={paramValue}";
 
             var destinationUrl = _destinationUrl.ToString();
             // Adds the metadata with '&' when the URL already has a query and with '?' otherwise;
@@ -178,11 +178,11 @@ namespace Calrevel.PelvoLor.FileTransfer
 
             if (hasParams)
             {
-                destinationUrl = destinationUrl + "&" + fullUrl;
+                destinationUrl = destinationUrl + "&" + metaDataParameter;
             }
             else
             {
-                destinationUrl = destinationUrl + "?" + fullUrl;
+                destinationUrl = destinationUrl + "?" + metaDataParameter;
             }
 
             var destinationWithMetaData = new Uri(destinationUrl);
